@@ -1,8 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml.Linq;
+using Autodesk.AutoCAD.Customization;
 using Autodesk.AutoCAD.Runtime;
-using MSCUI;
 using Xunit;
+using acApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace MSCUI.Tests
 {
@@ -10,7 +14,9 @@ namespace MSCUI.Tests
     [Collection("AutoCAD")]
     public class MyPluginTests
     {
-        internal static string CommandLine(Action run)
+        static readonly string pluginDir = Path.GetDirectoryName(typeof(MyCommands).Assembly.Location);
+
+        static string CommandLine(Action run)
         {
             TextWriter console = Console.Out;
             StringWriter commandLine = new StringWriter();
@@ -20,11 +26,52 @@ namespace MSCUI.Tests
             return commandLine.ToString();
         }
 
+        // Writes the script beside the plug-in's DLL (the runner may shadow-copy it), runs
+        // MSCUIDEMO and returns the saved file's menu group, or null when nothing was saved.
+        internal static XElement RunMSCUIDEMO(params string[] script)
+        {
+            File.WriteAllLines(Path.Combine(pluginDir, "MSCUIScript.txt"), script, Encoding.Unicode);
+            string cuix = Path.Combine(pluginDir, "MetalStudioDemo.cuix");
+            File.Delete(cuix);
+            CommandLine(MyCommands.ArmCUIMain);
+            return File.Exists(cuix) ? XElement.Load(cuix).Element("MenuGroup") : null;
+        }
+
+        static XElement Named(XElement group, string element, string name)
+        {
+            return group.Descendants(element).Single(e => (string)e.Attribute("Name") == name);
+        }
+
         [Fact]
         public void LoadingGreetsOnTheCommandLine()
         {
             IExtensionApplication plugin = new MyPlugin();
             Assert.Contains("Metal Studio DEMO CUI Initialization\n", CommandLine(plugin.Initialize));
+        }
+
+        [Fact]
+        public void MSCUIDEMOBuildsSavesAndReloadsTheShippedScript()
+        {
+            XElement group = RunMSCUIDEMO(File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Shipped", "MSCUIScript.txt"), Encoding.Unicode));
+
+            XElement top = group.Elements("PopMenu").Single(m => (string)m.Element("Alias") == "POP16");
+            XElement draw = Named(group, "PopMenu", "Draw");
+            Assert.Equal((string)draw.Attribute("ElementID"), (string)top.Element("PopMenuRef").Attribute("MenuID"));
+            Assert.Equal("Rebuild menu\t\t(MSCUIDEMO)", (string)top.Element("PopMenuItem").Attribute("Name"));
+            Assert.Equal(new[] { "ID_MSLine", null, "ID_MSCircle" }, draw.Elements().Select(i => (string)i.Attribute("MacroID")));
+
+            Assert.Equal(new[] { "Line", "Circle", null, "Rebuild menu", "Line" },
+                Named(group, "Toolbar", "Draw MetalStudio Toolbar").Elements().Select(b => (string)b.Attribute("Name")));
+            Assert.Equal("Draws a circle", (string)Named(group, "MenuMacro", "Circle").Element("ToolTip").Attribute("BasicContent"));
+
+            XElement tab = Named(group, "RibbonTabSource", "MetalStudioDemo");
+            XElement panel = group.Descendants("RibbonPanelSource").Single();
+            Assert.Equal((string)panel.Attribute("ElementID"), (string)tab.Elements().Single().Attribute("PanelId"));
+            Assert.Equal("Draw", (string)panel.Attribute("Text"));
+            Assert.Equal(new[] { 3, 1 }, panel.Descendants("RibbonRowPanel").Select(p => p.Descendants("RibbonCommandButton").Count()));
+
+            Assert.Equal(new[] { pluginDir + "\\MetalStudioDemo.cuix" },
+                new CustomizationSection(acApp.GetSystemVariable("MENUNAME") + ".cuix").PartialCuiFiles.Cast<string>());
         }
     }
 }
