@@ -316,16 +316,22 @@ namespace MSCUI
                 } // end of toolbar
             } // end of processing one line
 
-            // Closes the last panel the same way as a toolbar change does. With no tool lines,
-            // rPnlSrc is null and adding it fails.
-            if (rowPanel != null)
-                ((RibbonItemsCollectionBase<RibbonItem>)row.Items).Add(rowPanel);
-            ((RibbonItemsCollectionBase<RibbonPanelSource>)panelSources).Add(rPnlSrc);
-            RibbonPanelSourceReference myPanelRef2 = null;
-            myPanelRef2 = new RibbonPanelSourceReference(myTab);
-            myPanelRef2.PanelId = rPnlSrc.ElementID;
-            ((CustomizationElement)myPanelRef2).ElementID = "ID_Panel_" + strTool;
-            ((RibbonItemsCollectionBase<RibbonPanelSourceReference>)myTab.Items).Add(myPanelRef2);
+            // Attaches the last submenu the same way as a title change does.
+            if (popMenu != null)
+                new PopMenuRef(popMenu, armCADPop, acMenuCS.MenuGroup.PopMenus.IndexOf(armCADPop));
+
+            // Closes the last panel, if there is one, the same way as a toolbar change does.
+            if (rPnlSrc != null)
+            {
+                if (rowPanel != null)
+                    ((RibbonItemsCollectionBase<RibbonItem>)row.Items).Add(rowPanel);
+                ((RibbonItemsCollectionBase<RibbonPanelSource>)panelSources).Add(rPnlSrc);
+                RibbonPanelSourceReference myPanelRef2 = null;
+                myPanelRef2 = new RibbonPanelSourceReference(myTab);
+                myPanelRef2.PanelId = rPnlSrc.ElementID;
+                ((CustomizationElement)myPanelRef2).ElementID = "ID_Panel_" + strTool;
+                ((RibbonItemsCollectionBase<RibbonPanelSourceReference>)myTab.Items).Add(myPanelRef2);
+            }
             // The file is written before reloading so CUILOAD reads the new content.
             newCS.SaveAs(myCuiFile);
             ReloadPartialCUIFile();
@@ -411,6 +417,8 @@ namespace MSCUI
         }
         static private void AddRibbonSeparator(RibbonRow ribRow, RibbonPanelSource ribPanelSource)
         {
+            RibbonSeparator rs = new RibbonSeparator(ribRow);
+            ((RibbonItemsCollectionBase<RibbonItem>)ribRow.Items).Add(rs);
         }
 
         static private void ReloadPartialCUIFile()

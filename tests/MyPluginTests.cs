@@ -73,5 +73,20 @@ namespace MSCUI.Tests
             Assert.Equal(new[] { pluginDir + "\\MetalStudioDemo.cuix" },
                 new CustomizationSection(acApp.GetSystemVariable("MENUNAME") + ".cuix").PartialCuiFiles.Cast<string>());
         }
+
+        [Fact]
+        public void MSCUIDEMOAttachesTheLastSubmenuSavesWithoutToolsAndSeparatesRibbonButtons()
+        {
+            XElement group = RunMSCUIDEMO("menu||Rebuild menu|MSCUIDEMO|MSCUIDEMO|ID_MSCuiDemo|", "menu|Draw|Line|LINE|_LINE|ID_MSLine|");
+            Assert.NotNull(group);
+            XElement top = group.Elements("PopMenu").Single(m => (string)m.Element("Alias") == "POP16");
+            Assert.Equal((string)Named(group, "PopMenu", "Draw").Attribute("ElementID"), (string)top.Element("PopMenuRef")?.Attribute("MenuID"));
+            Assert.Empty(group.Descendants("RibbonPanelSource"));
+
+            group = RunMSCUIDEMO("menu|Draw|Line|LINE|_LINE|ID_MSLine|", "tool|Lines MetalStudio Toolbar|ID_MSLine|Line|Draws a line|",
+                "tool|Lines MetalStudio Toolbar||-||", "tool|More MetalStudio Toolbar|ID_MSLine|Line|Draws a line|");
+            Assert.Equal(new[] { "RibbonRowPanel", "RibbonSeparator" },
+                group.Descendants("RibbonPanelSource").First().Element("RibbonRow").Elements().Select(e => e.Name.LocalName));
+        }
     }
 }

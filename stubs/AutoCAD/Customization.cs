@@ -264,4 +264,9 @@ namespace Autodesk.AutoCAD.Customization
 
         protected override object[] Content() { return new object[] { base.Content(), Attr("MacroID", MacroID), Attr("ButtonStyle", ButtonStyle) }; }
     }
+
+    public class RibbonSeparator : RibbonItem
+    {
+        public RibbonSeparator(RibbonItem parent) { }
+    }
 }
