@@ -90,12 +90,18 @@ namespace MSCUI
             // garbled text.
             StreamReader tr = new StreamReader(stream, Encoding.Unicode);
             nLines = 0;
-            // Peek returns -1 at end of stream, so every line, blank ones included, is stored.
-            while (tr.Peek() >= 0)
+            try
             {
-                line[nLines++] = tr.ReadLine();
+                // Peek returns -1 at end of stream, so every line, blank ones included, is stored.
+                while (tr.Peek() >= 0)
+                {
+                    line[nLines++] = tr.ReadLine();
+                }
             }
-            stream.Close();
+            finally
+            {
+                stream.Close();
+            }
         }
 
         // splits strLine delimeted by | into strArr, returns number of tokens found
@@ -266,7 +272,7 @@ namespace MSCUI
                             RibbonPanelSourceReference rPnlSrcRef = null;
                             rPnlSrcRef = new RibbonPanelSourceReference(myTab);
                             rPnlSrcRef.PanelId = rPnlSrc.ElementID;
-                            ((CustomizationElement)rPnlSrcRef).ElementID = "ID_Panel_" + strTabName;
+                            ((CustomizationElement)rPnlSrcRef).ElementID = "ID_Panel_" + strTool;
                             ((RibbonItemsCollectionBase<RibbonPanelSourceReference>)myTab.Items).Add(rPnlSrcRef);
                         } // if (rPnlSrc != null)
                         rPnlSrc = new RibbonPanelSource(rRoot);

@@ -21,8 +21,9 @@ namespace MSCUI
 
         void Autodesk.AutoCAD.Runtime.IExtensionApplication.Initialize()
         {
-            // Uses the active document, so it needs a document open while the assembly loads.
-            acApp.DocumentManager.MdiActiveDocument.Editor.WriteMessage("Metal Studio DEMO CUI Initialization\n");
+            // Greets in the active document; when none is open while the assembly loads, there is
+            // no command line to greet on.
+            acApp.DocumentManager.MdiActiveDocument?.Editor.WriteMessage("Metal Studio DEMO CUI Initialization\n");
         }
 
         void Autodesk.AutoCAD.Runtime.IExtensionApplication.Terminate()

@@ -47,6 +47,11 @@ namespace MSCUI.Tests
         {
             IExtensionApplication plugin = new MyPlugin();
             Assert.Contains("Metal Studio DEMO CUI Initialization\n", CommandLine(plugin.Initialize));
+
+            var document = acApp.DocumentManager.MdiActiveDocument;
+            acApp.DocumentManager.MdiActiveDocument = null;
+            try { Assert.Equal("", CommandLine(plugin.Initialize)); }
+            finally { acApp.DocumentManager.MdiActiveDocument = document; }
         }
 
         [Fact]
@@ -87,6 +92,8 @@ namespace MSCUI.Tests
                 "tool|Lines MetalStudio Toolbar||-||", "tool|More MetalStudio Toolbar|ID_MSLine|Line|Draws a line|");
             Assert.Equal(new[] { "RibbonRowPanel", "RibbonSeparator" },
                 group.Descendants("RibbonPanelSource").First().Element("RibbonRow").Elements().Select(e => e.Name.LocalName));
+            Assert.Equal(new[] { "ID_Panel_Lines MetalStudio Toolbar", "ID_Panel_More MetalStudio Toolbar" },
+                Named(group, "RibbonTabSource", "MetalStudioDemo").Elements().Select(r => (string)r.Attribute("ElementID")));
         }
     }
 }

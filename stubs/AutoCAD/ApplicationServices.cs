@@ -1,5 +1,5 @@
-// A stand-in for AutoCAD's API: the host's one open document, its system variables and the
-// partial customization files that it has loaded.
+// A stand-in for AutoCAD's API: the host's active document (null when none is open), its
+// system variables and the partial customization files that it has loaded.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -26,7 +26,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 {
     public class DocumentCollection
     {
-        public Document MdiActiveDocument { get; } = new Document();
+        public Document MdiActiveDocument { get; set; } = new Document();
     }
 
     public class Document
