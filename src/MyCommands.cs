@@ -159,15 +159,15 @@ namespace MSCUI
             RibbonTabSource myTab = null;
             myTab = new RibbonTabSource(rRoot);
             myTab.Name = "MetalStudio";
-            ((RibbonItem)myTab).Text = "MetalStudio";
+            myTab.Text = "MetalStudio";
             if (bDemo)
             {
                 myTab.Name = myTab.Name + "Demo";
-                ((RibbonItem)myTab).Text = ((RibbonItem)myTab).Text + "Demo";
+                myTab.Text = myTab.Text + "Demo";
             }
 
 
-            ((RibbonItemsCollectionBase<RibbonTabSource>)rRoot.RibbonTabSources).Add(myTab);
+            rRoot.RibbonTabSources.Add(myTab);
             string[] tokens = new string[10];
             string strMenu = "";
             string strTool = "";
@@ -262,18 +262,18 @@ namespace MSCUI
                         {
                             if (rowPanel != null)
                             {
-                                ((RibbonItemsCollectionBase<RibbonItem>)row.Items).Add(rowPanel);
+                                row.Items.Add(rowPanel);
                                 rowPanel = null;
                                 if (bSeparatorNeeded)
                                     AddRibbonSeparator(row, rPnlSrc);
                                 bSeparatorNeeded = false;
                             }
-                            ((RibbonItemsCollectionBase<RibbonPanelSource>)panelSources).Add(rPnlSrc);
+                            panelSources.Add(rPnlSrc);
                             RibbonPanelSourceReference rPnlSrcRef = null;
                             rPnlSrcRef = new RibbonPanelSourceReference(myTab);
                             rPnlSrcRef.PanelId = rPnlSrc.ElementID;
-                            ((CustomizationElement)rPnlSrcRef).ElementID = "ID_Panel_" + strTool;
-                            ((RibbonItemsCollectionBase<RibbonPanelSourceReference>)myTab.Items).Add(rPnlSrcRef);
+                            rPnlSrcRef.ElementID = "ID_Panel_" + strTool;
+                            myTab.Items.Add(rPnlSrcRef);
                         } // if (rPnlSrc != null)
                         rPnlSrc = new RibbonPanelSource(rRoot);
                         // The panel title is the toolbar name with a fixed suffix removed: 15
@@ -281,9 +281,9 @@ namespace MSCUI
                         int substringSize = 15;
                         if (bDemo)
                             substringSize += 5;
-                        ((RibbonItem)rPnlSrc).Text = strTabName.Substring(0, strTabName.Length - substringSize);
+                        rPnlSrc.Text = strTabName.Substring(0, strTabName.Length - substringSize);
                         row = new RibbonRow(rPnlSrc);
-                        ((RibbonItemsCollectionBase<RibbonItem>)rPnlSrc.Items).Add(row);
+                        rPnlSrc.Items.Add(row);
                     } // if (strTool != strTabName)
                     strTool = strTabName;                  
 
@@ -305,7 +305,7 @@ namespace MSCUI
                             // start new row
                             if (rowPanel != null)
                             {
-                                ((RibbonItemsCollectionBase<RibbonItem>)row.Items).Add((RibbonItem)rowPanel);
+                                row.Items.Add(rowPanel);
                                 if (bSeparatorNeeded)
                                     AddRibbonSeparator(row, rPnlSrc);
                                 bSeparatorNeeded = false;
@@ -330,13 +330,13 @@ namespace MSCUI
             if (rPnlSrc != null)
             {
                 if (rowPanel != null)
-                    ((RibbonItemsCollectionBase<RibbonItem>)row.Items).Add(rowPanel);
-                ((RibbonItemsCollectionBase<RibbonPanelSource>)panelSources).Add(rPnlSrc);
+                    row.Items.Add(rowPanel);
+                panelSources.Add(rPnlSrc);
                 RibbonPanelSourceReference myPanelRef2 = null;
                 myPanelRef2 = new RibbonPanelSourceReference(myTab);
                 myPanelRef2.PanelId = rPnlSrc.ElementID;
-                ((CustomizationElement)myPanelRef2).ElementID = "ID_Panel_" + strTool;
-                ((RibbonItemsCollectionBase<RibbonPanelSourceReference>)myTab.Items).Add(myPanelRef2);
+                myPanelRef2.ElementID = "ID_Panel_" + strTool;
+                myTab.Items.Add(myPanelRef2);
             }
             // The file is written before reloading so CUILOAD reads the new content.
             newCS.SaveAs(myCuiFile);
@@ -403,10 +403,10 @@ namespace MSCUI
         static private void AddRibbonButtonToRow(RibbonRow ribRow, RibbonButtonStyle style, string strNaziv, string strTag)
         {        
             RibbonCommandButton rcb = new RibbonCommandButton(ribRow);
-            ((RibbonItem)rcb).Text = strNaziv;
+            rcb.Text = strNaziv;
             rcb.MacroID = strTag;
             rcb.ButtonStyle = style;
-            ((RibbonItemsCollectionBase<RibbonItem>)ribRow.Items).Add(rcb);
+            ribRow.Items.Add(rcb);
         }
         static private void AddRibbonButtonToPanel(RibbonRowPanel rowPanel, RibbonButtonStyle style, string strNaziv, string strTag)
         {
@@ -415,16 +415,16 @@ namespace MSCUI
             RibbonRow row = new RibbonRow(rowPanel);
 
             RibbonCommandButton rcb = new RibbonCommandButton(row);
-            ((RibbonItem)rcb).Text = strNaziv;
+            rcb.Text = strNaziv;
             rcb.MacroID = strTag;
             rcb.ButtonStyle = style;
-            ((RibbonItemsCollectionBase<RibbonItem>)row.Items).Add(rcb);
-            ((RibbonItemsCollectionBase<RibbonItem>)rowPanel.Items).Add(row);
+            row.Items.Add(rcb);
+            rowPanel.Items.Add(row);
         }
         static private void AddRibbonSeparator(RibbonRow ribRow, RibbonPanelSource ribPanelSource)
         {
             RibbonSeparator rs = new RibbonSeparator(ribRow);
-            ((RibbonItemsCollectionBase<RibbonItem>)ribRow.Items).Add(rs);
+            ribRow.Items.Add(rs);
         }
 
         static private void ReloadPartialCUIFile()
