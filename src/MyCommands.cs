@@ -131,7 +131,6 @@ namespace MSCUI
             // The main customization file is opened only to find where the top menu sits in its
             // menu group.
             CustomizationSection acMenuCS = new CustomizationSection(acApp.GetSystemVariable("MENUNAME") + ".cuix");
-            StringCollection oldCuiFiles = acMenuCS.PartialCuiFiles;
 
             // Instantiate a new CustomizationSection object for the new CUI file
             CustomizationSection newCS = new CustomizationSection();
@@ -156,8 +155,7 @@ namespace MSCUI
 
             RibbonRoot rRoot = newCS.MenuGroup.RibbonRoot;
             RibbonPanelSourceCollection panelSources = rRoot.RibbonPanelSources;
-            RibbonTabSource myTab = null;
-            myTab = new RibbonTabSource(rRoot);
+            RibbonTabSource myTab = new RibbonTabSource(rRoot);
             myTab.Name = "MetalStudio";
             myTab.Text = "MetalStudio";
             if (bDemo)
@@ -181,7 +179,6 @@ namespace MSCUI
             bool bSeparatorNeeded = false;
 
             string title, strNaziv, strCmd, strClass, strKey, strImg;
-            int index;
             
             string strTabName, strPanelName, strTag, strImages;
 
@@ -207,8 +204,7 @@ namespace MSCUI
                     if (strMenu != title || strMenu == ""){
                         if (popMenu != null)
                         {
-                            index = acMenuCS.MenuGroup.PopMenus.IndexOf(armCADPop);
-                            PopMenuRef acPopRef = new PopMenuRef(popMenu, armCADPop, index);
+                            new PopMenuRef(popMenu, armCADPop, acMenuCS.MenuGroup.PopMenus.IndexOf(armCADPop));
                         }
                         popMenu = null;
                         if (title != "")
@@ -269,8 +265,7 @@ namespace MSCUI
                                 bSeparatorNeeded = false;
                             }
                             panelSources.Add(rPnlSrc);
-                            RibbonPanelSourceReference rPnlSrcRef = null;
-                            rPnlSrcRef = new RibbonPanelSourceReference(myTab);
+                            RibbonPanelSourceReference rPnlSrcRef = new RibbonPanelSourceReference(myTab);
                             rPnlSrcRef.PanelId = rPnlSrc.ElementID;
                             rPnlSrcRef.ElementID = "ID_Panel_" + strTool;
                             myTab.Items.Add(rPnlSrcRef);
@@ -291,7 +286,7 @@ namespace MSCUI
                     if (strPanelName.Length < 2)
                     {
                         // separator
-                        ToolbarButton armAll = new ToolbarButton(tb, -1);
+                        new ToolbarButton(tb, -1);
                         bSeparatorNeeded = true;
                     }
                     else
@@ -332,8 +327,7 @@ namespace MSCUI
                 if (rowPanel != null)
                     row.Items.Add(rowPanel);
                 panelSources.Add(rPnlSrc);
-                RibbonPanelSourceReference myPanelRef2 = null;
-                myPanelRef2 = new RibbonPanelSourceReference(myTab);
+                RibbonPanelSourceReference myPanelRef2 = new RibbonPanelSourceReference(myTab);
                 myPanelRef2.PanelId = rPnlSrc.ElementID;
                 myPanelRef2.ElementID = "ID_Panel_" + strTool;
                 myTab.Items.Add(myPanelRef2);
