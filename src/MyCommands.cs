@@ -178,9 +178,9 @@ namespace MSCUI
             int nButtonCounter = 0;
             bool bSeparatorNeeded = false;
 
-            string title, strNaziv, strCmd, strClass, strKey, strImg;
+            string title, strNaziv, strCmd, strMacro, strTag, strImg;
             
-            string strTabName, strPanelName, strTag, strImages;
+            string strToolbarName, strMacroID, strButtonName, strTooltip, strImages;
 
             for (int i = 0; i < nLines; i++)
             {
@@ -194,8 +194,8 @@ namespace MSCUI
                     title = tokens[1];
                     strNaziv = tokens[2] ;
                     strCmd = tokens[3];
-                    strClass = tokens[4];
-                    strKey = tokens[5];
+                    strMacro = tokens[4];
+                    strTag = tokens[5];
                     strImg = tokens[6];
 
                     // A new submenu starts whenever the title changes; the previous submenu is
@@ -227,31 +227,31 @@ namespace MSCUI
                     {
                         // menu item
                         if (title == "")
-                            AddMenuItem(strNaziv, strCmd, strClass, strKey, strImg, mg, armCADPop);
+                            AddMenuItem(strNaziv, strCmd, strMacro, strTag, strImg, mg, armCADPop);
                         else
-                            AddMenuItem(strNaziv, strCmd, strClass, strKey, strImg, mg, popMenu);
+                            AddMenuItem(strNaziv, strCmd, strMacro, strTag, strImg, mg, popMenu);
                     }
                 }
                 else if (line[i].StartsWith("tool"))
                 {
-                    // Tool line layout: tool|toolbar name|button text|macro name|tooltip or
-                    // tag|images; it needs exactly 6 tokens.
+                    // Tool line layout: tool|toolbar name|macro id|button name|tooltip|images; it
+                    // needs exactly 6 tokens.
                     if (SplitString(line[i], tokens) != 6)
                         continue;
 
-                    strTabName = tokens[1];
-                    strNaziv = tokens[2] ;
-                    strPanelName = tokens[3];
-                    strTag = tokens[4];
+                    strToolbarName = tokens[1];
+                    strMacroID = tokens[2] ;
+                    strButtonName = tokens[3];
+                    strTooltip = tokens[4];
                     strImages = tokens[5];
 
-                    if (strTabName == "")
+                    if (strToolbarName == "")
                         continue;
                     // create new Panel
-                    if (strTool != strTabName)
+                    if (strTool != strToolbarName)
                     {
                         // create toolbar
-                        tb = CreateToolbar(strTabName, newCS, ref x, ref y);
+                        tb = CreateToolbar(strToolbarName, newCS, ref x, ref y);
 
                         nButtonCounter = 0;
                         if (rPnlSrc != null)
@@ -276,14 +276,14 @@ namespace MSCUI
                         int substringSize = 15;
                         if (bDemo)
                             substringSize += 5;
-                        rPnlSrc.Text = strTabName.Substring(0, strTabName.Length - substringSize);
+                        rPnlSrc.Text = strToolbarName.Substring(0, strToolbarName.Length - substringSize);
                         row = new RibbonRow(rPnlSrc);
                         rPnlSrc.Items.Add(row);
-                    } // if (strTool != strTabName)
-                    strTool = strTabName;                  
+                    } // if (strTool != strToolbarName)
+                    strTool = strToolbarName;                  
 
                     // add tool to the new tab
-                    if (strPanelName.Length < 2)
+                    if (strButtonName.Length < 2)
                     {
                         // separator
                         new ToolbarButton(tb, -1);
@@ -292,7 +292,7 @@ namespace MSCUI
                     else
                     {
                         // tool item
-                        AddToolbarItem(strPanelName, strNaziv, strTag, tb);
+                        AddToolbarItem(strButtonName, strMacroID, strTooltip, tb);
                         // Buttons are grouped three per row panel: the counter goes 0,1,2 and back
                         // to 0, and a new row panel is opened at 0.
                         if (nButtonCounter == 0)
@@ -310,7 +310,7 @@ namespace MSCUI
                         // An images field longer than one character makes a large button without
                         // text; otherwise a small button with text.
                         RibbonButtonStyle style = strImages.Length > 1 ? RibbonButtonStyle.LargeWithoutText : RibbonButtonStyle.SmallWithText;
-                        AddRibbonButtonToPanel(rowPanel, style, strImages, strNaziv);
+                        AddRibbonButtonToPanel(rowPanel, style, strImages, strMacroID);
                         if (++nButtonCounter == 3)
                             nButtonCounter = 0;
                     } // end of tool item
@@ -327,10 +327,10 @@ namespace MSCUI
                 if (rowPanel != null)
                     row.Items.Add(rowPanel);
                 panelSources.Add(rPnlSrc);
-                RibbonPanelSourceReference myPanelRef2 = new RibbonPanelSourceReference(myTab);
-                myPanelRef2.PanelId = rPnlSrc.ElementID;
-                myPanelRef2.ElementID = "ID_Panel_" + strTool;
-                myTab.Items.Add(myPanelRef2);
+                RibbonPanelSourceReference rPnlSrcRef = new RibbonPanelSourceReference(myTab);
+                rPnlSrcRef.PanelId = rPnlSrc.ElementID;
+                rPnlSrcRef.ElementID = "ID_Panel_" + strTool;
+                myTab.Items.Add(rPnlSrcRef);
             }
             // The file is written before reloading so CUILOAD reads the new content.
             newCS.SaveAs(myCuiFile);
@@ -370,16 +370,16 @@ namespace MSCUI
         }
         static private Toolbar CreateToolbar(string strNaziv, CustomizationSection pcs, ref int x, ref int y)
         {
-            Toolbar InfoTool = new Toolbar(pcs.MenuGroup);
-            InfoTool.ToolbarOrient = ToolbarOrient.top;
-            InfoTool.ToolbarVisible = ToolbarVisible.hide;
-            InfoTool.Name = strNaziv;
-            InfoTool.XCoordinate = x;
-            InfoTool.YCoordinate = y;
+            Toolbar toolbar = new Toolbar(pcs.MenuGroup);
+            toolbar.ToolbarOrient = ToolbarOrient.top;
+            toolbar.ToolbarVisible = ToolbarVisible.hide;
+            toolbar.Name = strNaziv;
+            toolbar.XCoordinate = x;
+            toolbar.YCoordinate = y;
             // Each toolbar is offset 16 right and 24 down from the previous one so their stored
             // positions do not coincide.
             x += 16; y += 24;
-            return InfoTool;
+            return toolbar;
         }
         static private void AddToolbarItem(string strNaziv, string strTag, string strTooltip, Toolbar tb)
         {
